@@ -147,6 +147,9 @@ public class GameMode : MonoBehaviour {
 		DOTween.KillAll(false);
         Time.timeScale = 1f;
 
+        //Until the first floor is passed, a death reports the first floor anchor
+        CurrentFloorTransform = firstFloorAnchor;
+
         //Find the components we need
         palette = GetComponent<PaletteGenerator>();
 
@@ -274,10 +277,8 @@ public class GameMode : MonoBehaviour {
         float easyStep = easyWeight / totalWeight;
         float normalStep = easyStep + normalwWeight / totalWeight;
         
-        // rnd is drawn from 0 to totalWeight but compared with 0 to 1 steps, so when totalWeight
-        // is above 1 the hard branch gets more than its share; with weights 2, 1, 1 a draw of 1 to
-        // 4 picks a hard floor.
-        float rnd = Random.Range(0, totalWeight);
+        // rnd is drawn from 0 to 1, the same range as the steps.
+        float rnd = Random.Range(0f, 1f);
 
         FloorChunk floorChunkToSpawn = null;
 
@@ -351,8 +352,6 @@ public class GameMode : MonoBehaviour {
 
             case GAME_MODE_STATE.Death:
                 gameHUD.EndGame(currentFloorPoints);
-                // CurrentFloorTransform is set only by HasChangedFloor, so dying before the first
-                // floor change reaches this with null.
                 AnalyticsManager.Instance.RegisterEventGameOver(currentFloorPoints, numberOfFartBoost, numberOfO2, CurrentFloorTransform.name, deathCause, HasRevived);
                 
                 // Only the stored value is updated; highScore in memory stays as loaded until the

@@ -206,11 +206,12 @@ public class LiftController : MonoBehaviour
 		npc.GetComponentInChildren<SpriteRenderer>().sortingOrder = 1;
 		fartBoostParticles.Stop();
 		postProcessController.FartBoost(false);
-		// Once a boost has played, this source stays set, so every later state change also plays
-		// the boost-end sound and resets the companion to Idle.
+		// The change after a boost stops its source, plays the boost-end sound and resets the
+		// companion to Idle once; the source is cleared so later changes skip this.
 		if (fartBoostAudioSource != null)
 		{
 			fartBoostAudioSource.Stop();
+			fartBoostAudioSource = null;
 			IxvoZo.SoundManager.Instance.PlaySound(fartBoostEnd);
 			npc.GetComponent<Animator>().Play("Idle");
 		}

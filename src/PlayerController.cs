@@ -32,6 +32,7 @@ public class PlayerController : MonoBehaviour
 		if (_collider.CompareTag("DeathZone"))
 		{
 			liftController.HitHead();
+			AnalyticsManager.Instance.DeathByHitHeatMap(head.position, GameMode.Instance.CurrentFloorTransform.name);
 			Instantiate(hitParticleEffect, head.position, hitParticleEffect.transform.rotation);
 			GameObject _floorHitEffect = Instantiate(floorHitEffect);
 			_floorHitEffect.transform.position = head.position;
