@@ -277,7 +277,6 @@ public class GameMode : MonoBehaviour {
         float easyStep = easyWeight / totalWeight;
         float normalStep = easyStep + normalwWeight / totalWeight;
         
-        // rnd is drawn from 0 to 1, the same range as the steps.
         float rnd = Random.Range(0f, 1f);
 
         FloorChunk floorChunkToSpawn = null;
