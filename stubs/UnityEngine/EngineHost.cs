@@ -124,9 +124,9 @@ namespace UnityEngine
 		static List<MonoBehaviour> Live(bool _startedOnly)
 		{
 			var live = new List<MonoBehaviour>();
-			foreach (GameObject go in objects.ToList())
+			foreach (GameObject go in objects)
 				if (go.activeInHierarchy)
-					foreach (Component c in go.components.ToList())
+					foreach (Component c in go.components)
 						if (c is MonoBehaviour b && b.isOn && (b.started || !_startedOnly)) live.Add(b);
 			return live;
 		}
@@ -181,7 +181,7 @@ namespace UnityEngine
 				_b.awoken = true;
 				Call(_b, "Awake");
 			}
-			bool on = _b.awoken && go.activeInHierarchy && _b.enabled && !go.destroyed;
+			bool on = _b.awoken && go.activeInHierarchy && _b.enabled;
 			if (on && !_b.isOn)
 			{
 				_b.isOn = true;
@@ -358,13 +358,13 @@ namespace UnityEngine
 			}
 			List<BoxCollider2D> colliders = objects.Where(go => go.activeInHierarchy)
 				.SelectMany(go => go.components.OfType<BoxCollider2D>()).Where(c => c.enabled).ToList();
+			List<Rigidbody2D> bodies = colliders.Select(Body).ToList();
 			var now = new HashSet<(Collider2D, Collider2D)>();
 			for (int i = 0; i < colliders.Count; i++)
 				for (int j = i + 1; j < colliders.Count; j++)
 				{
 					BoxCollider2D a = colliders[i], b = colliders[j];
-					Rigidbody2D bodyA = Body(a), bodyB = Body(b);
-					if ((bodyA is null && bodyB is null) || ReferenceEquals(bodyA, bodyB) || !Overlap(a, b)) continue;
+					if ((bodies[i] is null && bodies[j] is null) || ReferenceEquals(bodies[i], bodies[j]) || !Overlap(a, b)) continue;
 					now.Add((a, b));
 					if (touching.Contains((a, b))) continue;
 					Send(a, b);
