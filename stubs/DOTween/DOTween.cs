@@ -119,7 +119,7 @@ namespace DG.Tweening
 	public static class ShortcutExtensions
 	{
 		public static Tweener DOFade(this SpriteRenderer _target, float _endValue, float _duration) =>
-			DOTween.Make(() => _target.color.a, a => _target.color = new Color(_target.color.r, _target.color.g, _target.color.b, a), _endValue, _duration, (a, b, p) => a + (b - a) * p);
+			DOTween.To(() => _target.color.a, a => _target.color = new Color(_target.color.r, _target.color.g, _target.color.b, a), _endValue, _duration);
 
 		public static Tweener DOColor(this SpriteRenderer _target, Color _endValue, float _duration) =>
 			DOTween.Make(() => _target.color, c => _target.color = c, _endValue, _duration, Color.Lerp);
