@@ -44,7 +44,6 @@ namespace UnityEngine
 
 		public void SetVector(int _id, Vector3 _value) => vectors[_id] = _value;
 		public void SetFloat(int _id, float _value) => floats[_id] = _value;
-		public Vector3 GetVector(int _id) => vectors.TryGetValue(_id, out Vector3 v) ? v : Vector3.zero;
 		public float GetFloat(int _id) => floats.TryGetValue(_id, out float f) ? f : 0;
 	}
 
@@ -134,7 +133,6 @@ namespace UnityEngine
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 size = new Vector2(1, 1);
-		public Vector2 offset;
 	}
 }
 

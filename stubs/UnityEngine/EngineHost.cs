@@ -400,8 +400,7 @@ namespace UnityEngine
 		static (Vector3, Vector3) Bounds(BoxCollider2D _c)
 		{
 			Vector3 scale = _c.transform.lossyScale;
-			Vector3 center = _c.transform.position + Vector3.Scale(scale, _c.offset);
-			return (center, new Vector3(Math.Abs(_c.size.x * scale.x) / 2, Math.Abs(_c.size.y * scale.y) / 2));
+			return (_c.transform.position, new Vector3(Math.Abs(_c.size.x * scale.x) / 2, Math.Abs(_c.size.y * scale.y) / 2));
 		}
 
 		// The main camera sends OnRenderImage to its enabled behaviours, each passing its image on.

@@ -119,8 +119,6 @@ namespace UnityEngine
 	{
 		static System.Random generator = new System.Random();
 
-		public static void InitState(int _seed) => generator = new System.Random(_seed);
-
 		// The int range excludes max; the float range includes it.
 		public static int Range(int _min, int _max) => _max <= _min ? _min : generator.Next(_min, _max);
 		public static float Range(float _min, float _max) => _min + (_max - _min) * generator.Next(0, (1 << 24) + 1) / (float)(1 << 24);

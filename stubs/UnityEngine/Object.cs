@@ -118,7 +118,6 @@ namespace UnityEngine
 		public GameObject gameObject => go;
 		public Transform transform => go?.transform;
 		public override string name { get => go.name; set => go.name = value; }
-		public string tag => go.tag;
 		public bool CompareTag(string _tag) => go.tag == _tag;
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public T GetComponentInChildren<T>(bool _includeInactive = false) => go.GetComponentInChildren<T>(_includeInactive);

@@ -12,7 +12,6 @@ namespace UnityEngine
 		public static float timeScale = 1f;
 		public static float deltaTime { get; internal set; }
 		public static float fixedDeltaTime => 0.02f;
-		public static float time => (float)EngineHost.time;
 		public static float timeSinceLevelLoad => (float)EngineHost.levelTime;
 	}
 
@@ -77,7 +76,7 @@ namespace UnityEngine
 	// Kept in a file outside the repository, so values outlive a restart; a host may point it elsewhere.
 	public static class PlayerPrefs
 	{
-		public static string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "LiftGame", "PlayerPrefs.txt");
+		public static string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "LiftGame", "PlayerPrefs.txt");
 
 		static Dictionary<string, string> Read() => File.Exists(path)
 			? File.ReadAllLines(path).Select(l => l.Split('=', 2)).Where(p => p.Length == 2).ToDictionary(p => p[0], p => p[1])
