@@ -350,7 +350,7 @@ namespace UnityEngine
 		// Rigidbody2D, that starts to overlap sends OnTriggerEnter2D to both objects.
 		static void Physics()
 		{
-			foreach (GameObject go in objects.ToList())
+			foreach (GameObject go in objects)
 			{
 				var body = go.GetComponent<Rigidbody2D>();
 				if (body != null && go.activeInHierarchy && !body.isKinematic && body.velocity.sqrMagnitude > 0)
@@ -359,12 +359,13 @@ namespace UnityEngine
 			List<BoxCollider2D> colliders = objects.Where(go => go.activeInHierarchy)
 				.SelectMany(go => go.components.OfType<BoxCollider2D>()).Where(c => c.enabled).ToList();
 			List<Rigidbody2D> bodies = colliders.Select(Body).ToList();
+			List<(Vector3 center, Vector3 half)> bounds = colliders.Select(Bounds).ToList();
 			var now = new HashSet<(Collider2D, Collider2D)>();
 			for (int i = 0; i < colliders.Count; i++)
 				for (int j = i + 1; j < colliders.Count; j++)
 				{
 					BoxCollider2D a = colliders[i], b = colliders[j];
-					if ((bodies[i] is null && bodies[j] is null) || ReferenceEquals(bodies[i], bodies[j]) || !Overlap(a, b)) continue;
+					if ((bodies[i] is null && bodies[j] is null) || ReferenceEquals(bodies[i], bodies[j]) || !Overlap(bounds[i], bounds[j])) continue;
 					now.Add((a, b));
 					if (touching.Contains((a, b))) continue;
 					Send(a, b);
@@ -390,14 +391,10 @@ namespace UnityEngine
 			return null;
 		}
 
-		static bool Overlap(BoxCollider2D _a, BoxCollider2D _b)
-		{
-			(Vector3 ca, Vector3 ha) = Bounds(_a);
-			(Vector3 cb, Vector3 hb) = Bounds(_b);
-			return Math.Abs(ca.x - cb.x) < ha.x + hb.x && Math.Abs(ca.y - cb.y) < ha.y + hb.y;
-		}
+		static bool Overlap((Vector3 center, Vector3 half) _a, (Vector3 center, Vector3 half) _b) =>
+			Math.Abs(_a.center.x - _b.center.x) < _a.half.x + _b.half.x && Math.Abs(_a.center.y - _b.center.y) < _a.half.y + _b.half.y;
 
-		static (Vector3, Vector3) Bounds(BoxCollider2D _c)
+		static (Vector3 center, Vector3 half) Bounds(BoxCollider2D _c)
 		{
 			Vector3 scale = _c.transform.lossyScale;
 			return (_c.transform.position, new Vector3(Math.Abs(_c.size.x * scale.x) / 2, Math.Abs(_c.size.y * scale.y) / 2));
