@@ -71,10 +71,10 @@ namespace DG.Tweening
 		static bool hooked;
 
 		public static Tweener To(DOGetter<float> _getter, DOSetter<float> _setter, float _endValue, float _duration) =>
-			Make(() => _getter(), v => _setter(v), _endValue, _duration, (a, b, p) => a + (b - a) * p);
+			Make(_getter, _setter, _endValue, _duration, (a, b, p) => a + (b - a) * p);
 
 		public static Tweener To(DOGetter<Vector3> _getter, DOSetter<Vector3> _setter, Vector3 _endValue, float _duration) =>
-			Make(() => _getter(), v => _setter(v), _endValue, _duration, (a, b, p) => a + (b - a) * p);
+			Make(_getter, _setter, _endValue, _duration, (a, b, p) => a + (b - a) * p);
 
 		public static int KillAll(bool _complete = false)
 		{
@@ -83,7 +83,7 @@ namespace DG.Tweening
 			return killed;
 		}
 
-		internal static Tweener Make<T>(Func<T> _get, Action<T> _set, T _end, float _duration, Func<T, T, float, T> _lerp)
+		internal static Tweener Make<T>(DOGetter<T> _get, DOSetter<T> _set, T _end, float _duration, Func<T, T, float, T> _lerp)
 		{
 			T start = default;
 			var tween = new Tweener { duration = _duration };
