@@ -71,6 +71,13 @@ public abstract class GameTest : IDisposable
 		EngineHost.LoadScene("Tweaked");
 	}
 
+	// A scene with nothing in it, for what outlives the game's scenes.
+	protected static void LoadEmptyScene()
+	{
+		EngineHost.scenes["Empty"] = () => { };
+		EngineHost.LoadScene("Empty");
+	}
+
 	protected static void StartPlaying(Action<GameMode> _tweak = null)
 	{
 		LoadGame(null, _tweak);

@@ -271,8 +271,7 @@ public class JobTests : GameTest
 	[Fact]
 	public void SoundManagerComesFromResourcesAndHandsOutPooledPlayers()
 	{
-		EngineHost.scenes["Empty"] = () => { };
-		EngineHost.LoadScene("Empty");
+		LoadEmptyScene();
 		SoundManager sound = SoundManager.Instance;
 		Assert.Equal("SoundManager(Clone)", sound.name);
 		Assert.Same(sound, SoundManager.Instance);

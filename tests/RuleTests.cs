@@ -122,8 +122,7 @@ public class RuleTests : GameTest
 	[Fact]
 	public void SoundManagerMapsVolumesToDecibelsAndReportsWhenNoPlayerIsFree()
 	{
-		EngineHost.scenes["Empty"] = () => { };
-		EngineHost.LoadScene("Empty");
+		LoadEmptyScene();
 		SoundManager sound = SoundManager.Instance;
 		sound.SetMasterVolume(0.5f);
 		sound.SetFXVolume(2f);
