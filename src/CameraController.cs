@@ -43,6 +43,7 @@ public class CameraController : MonoBehaviour {
 			// it ends.
 			if (shakeTime < 0.2f) {
 				shakeOffset = Vector3.zero;
+				targetShake = Vector3.zero;
 			}
 		}  else if (shakeSpeed != 0) {
 			shakeOffset = Vector3.zero;

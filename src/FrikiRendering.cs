@@ -16,7 +16,7 @@ public class FrikiRendering : MonoBehaviour {
 
 	void OnRenderImage(RenderTexture _source, RenderTexture _destination)
 	{
-		// The camera draws into rtSmall, so rtSmall, not _source, is copied to the screen.
-		Graphics.Blit (rtSmall, _destination);
+		// The camera's fresh image comes in _source and goes to its target, rtSmall, which test shows.
+		Graphics.Blit (_source, _destination);
 	}
 }

@@ -239,9 +239,11 @@ public class LiftController : MonoBehaviour
 				Time.timeScale = 1f;
 				move = true;
 				isInCenter = true;
+				timeEnteredCenter = Time.timeSinceLevelLoad;
 				timePlaying = 1f;
 				player.GetComponent<Animator>().Play("Asfixiating");
 				Camera.main.GetComponent<CameraController>().ChangeNoiseOptions(20f, new Vector3(2, 2, 0), true);
+				soffocatingAudioSource.mute = false;
 				soffocatingAudioSource.Play();
 				break;
 			case LiftStates.FART_BOOST:

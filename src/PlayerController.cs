@@ -44,6 +44,7 @@ public class PlayerController : MonoBehaviour
 	{
 		if (_enable)
 		{
+			dialogBubble.transform.DOKill();
 			// The GameObject converts to a bool that is true while it exists, so this only
 			// activates it.
 			dialogBubble.SetActive(dialogBubble);

@@ -63,6 +63,15 @@ public class JobTests : GameTest
 		Assert.True(Hud.controlHelpText.activeSelf);
 		Assert.True(RunUntil(() => GameState == State.Playing, 0.5f));
 		Assert.Equal(new[] { "callLift", "doorClose", "doorClose", "elevator", "fart" }, AudioSource.played.SkipWhile(n => n != "callLift").Take(5));
+		// Shown again while its hide still runs, the bubble stays shown.
+		var playerController = Player.GetComponent<PlayerController>();
+		playerController.ToggleDialog(true, "Hello!");
+		Run(0.2f);
+		playerController.ToggleDialog(false, "Hello!");
+		Run(0.1f);
+		playerController.ToggleDialog(true, "Hello!");
+		Run(0.5f);
+		Assert.True(playerController.dialogBubble.activeSelf);
 	}
 
 	[Fact]
@@ -150,11 +159,15 @@ public class JobTests : GameTest
 		Assert.Equal(-1.05f, Camera.main.GetComponent<ChromaticAberrationPostProcess>().fadeFactor);
 		Assert.Equal("Boost", Lift.npcAnchor.GetComponentInChildren<Animator>().state);
 		Assert.Same(Lift.centerAnchor, Player.parent);
+		Do("release");
 		Run(2.2f);
 		Assert.False(Lift.fartBoostParticles.isPlaying);
 		Assert.Equal("Idle", Lift.npcAnchor.GetComponentInChildren<Animator>().state);
 		Assert.Equal(State.Playing, GameState);
-		Do("release");
+		// Choking starts afresh after the boost, not as if the hero had stayed in the centre since play began.
+		float boosted = Life;
+		Run(0.5f);
+		Assert.InRange(boosted - Life, 0.1f, 0.25f);
 		Assert.True(RunUntil(() => GameState == State.Death, 5));
 		Assert.Single(AudioSource.played, "boostEnd");
 		Assert.Equal(1, Event("Game Over")["FartPowerUpsPicked"]);
@@ -282,29 +295,38 @@ public class JobTests : GameTest
 		Assert.Equal((0.5f, 2f), (quiet.volume, quiet.pitch));
 		AudioSource own = new GameObject("Own").AddComponent<AudioSource>();
 		Assert.Same(own, sound.PlaySound(new AudioClip("own", 1), own));
-		sound.MusicPlay(new AudioClip("music", 9));
+		sound.MusicPlay(new AudioClip("music", 0.5f));
 		Assert.Single(sound.GetComponentsInChildren<AudioSource>(), s => s.name.EndsWith("_Music") && s.outputAudioMixerGroup == sound.musicGroup);
+		Run(0.6f);
+		Assert.True(sound.generalAudioMixer.GetFloat("MusicVolume", out float musicVolume));
+		Assert.Equal(-16f, musicVolume, 3);
+		// After a track ends, an effect takes another player and the next track plays as music.
+		AudioSource effect = sound.PlaySound(new AudioClip("effect", 5), 0.5f, 2f, true);
+		sound.MusicPlay(new AudioClip("next", 5));
+		AudioSource music = sound.GetComponentsInChildren<AudioSource>().Single(s => s.name.EndsWith("_Music"));
+		Assert.Equal(("effect", "next", 1f, 1f, false), (effect.clip.name, music.clip.name, music.volume, music.pitch, music.loop));
 		sound.Stop(loop);
 		Assert.False(loop.isPlaying);
-		Run(0.05f);
-		Assert.True(sound.generalAudioMixer.GetFloat("MusicVolume", out float music));
-		Assert.Equal(-16f, music, 3);
 	}
 
 	[Fact]
 	public void TheCameraFollowsTheLiftAndTheEffectsFollowLife()
 	{
 		StartPlaying();
-		Run(1.5f);
+		Run(0.5f);
 		Camera camera = Camera.main;
+		var follow = camera.GetComponent<CameraController>();
+		// Once the intro's shake has ended, the noise keeps within its own bounds.
+		Assert.False(RunUntil(() => System.Math.Abs(Private<Vector3>(follow, "targetNoise").x) > follow.positionNoise.x, 1));
 		Assert.InRange(camera.transform.position.y - Lift.transform.position.y, -40f, 40f);
-		Assert.InRange(camera.GetComponent<CameraController>().noisePositionSpeed, 3f, 10f);
+		Assert.InRange(follow.noisePositionSpeed, 3f, 10f);
 		var post = camera.GetComponent<ChromaticAberrationPostProcess>();
 		Assert.Equal(Mathf.Lerp(0.8f, 0.05f, Life), post.fadeFactor, 2);
 		Assert.Equal(post.fadeFactor, post.postProcessMaterial.GetFloat(Shader.PropertyToID("_FadeValue")));
-		Assert.Contains(Graphics.blits, b => b.material == post.postProcessMaterial);
 		Assert.Equal((Screen.width, FilterMode.Point), (camera.targetTexture.width, camera.targetTexture.filterMode));
-		Assert.Contains(Graphics.blits, b => b.source == camera.targetTexture && b.material == null);
+		// The aberrated image is what FrikiRendering puts in the target texture.
+		var shown = Graphics.blits.Single(b => b.material == null);
+		Assert.Equal((Graphics.blits.Single(b => b.material == post.postProcessMaterial).destination, camera.targetTexture), (shown.source, shown.destination));
 		var exterior = Object.FindObjectOfType<ExteriorScenarioController>();
 		Assert.True(exterior.scenarioSprites[1].color.a < 0.01f);
 		Assert.False(exterior.colorAnmiatedObjects[0].GetComponent<Animator>().enabled);

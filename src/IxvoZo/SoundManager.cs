@@ -97,6 +97,9 @@ namespace IxvoZo
 			{
 				musicSource.outputAudioMixerGroup = musicGroup;
 				musicSource.clip = _audioClip;
+				musicSource.volume = 1;
+				musicSource.pitch = 1;
+				musicSource.loop = false;
 				musicSource.Play();
 			}
 		}
@@ -142,10 +145,11 @@ namespace IxvoZo
 		AudioSource GetFreeAudioSource()
 		{
 			AudioSource audio = new AudioSource();
-			// With several idle players, the last idle one in pool order wins.
+			// With several idle players, the last idle one in pool order wins; the music player is
+			// kept for music.
 			foreach(AudioSource audioSources in audioSourcePool)
 			{
-				if (!audioSources.isPlaying)
+				if (!audioSources.isPlaying && audioSources != musicSource)
 				{
 					audio = audioSources;
 				}

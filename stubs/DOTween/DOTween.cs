@@ -1,7 +1,7 @@
 // Working replacement for DOTween (DG.Tweening), written from the game's calls: DOTween.To for float
 // and Vector3, KillAll, From, OnComplete, SetDelay, SetLoops (Yoyo), SetEase (InOutQuad) and the
-// shortcuts DOFade, DOColor, DOScale and DOMoveY. Tweens advance with scaled time each frame, land on
-// the end value, then call OnComplete.
+// shortcuts DOFade, DOColor, DOScale and DOMoveY, with DOKill for the tweens of one target. Tweens
+// advance with scaled time each frame, land on the end value, then call OnComplete.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,6 +20,7 @@ namespace DG.Tweening
 		internal float duration, delay, elapsed;
 		internal Action begin, from;
 		internal Action<float> apply;
+		internal object target;
 		int loops = 1;
 		LoopType loopType;
 		Ease ease;
@@ -83,6 +84,9 @@ namespace DG.Tweening
 			return killed;
 		}
 
+		// Removes the target's tweens without completing them.
+		internal static int Kill(object _target) => tweens.RemoveAll(t => t.target == _target);
+
 		internal static Tweener Make<T>(DOGetter<T> _get, DOSetter<T> _set, T _end, float _duration, Func<T, T, float, T> _lerp)
 		{
 			T start = default;
@@ -118,16 +122,24 @@ namespace DG.Tweening
 
 	public static class ShortcutExtensions
 	{
+		public static int DOKill(this Component _target) => DOTween.Kill(_target);
+
 		public static Tweener DOFade(this SpriteRenderer _target, float _endValue, float _duration) =>
-			DOTween.To(() => _target.color.a, a => _target.color = new Color(_target.color.r, _target.color.g, _target.color.b, a), _endValue, _duration);
+			On(_target, DOTween.To(() => _target.color.a, a => _target.color = new Color(_target.color.r, _target.color.g, _target.color.b, a), _endValue, _duration));
 
 		public static Tweener DOColor(this SpriteRenderer _target, Color _endValue, float _duration) =>
-			DOTween.Make(() => _target.color, c => _target.color = c, _endValue, _duration, Color.Lerp);
+			On(_target, DOTween.Make(() => _target.color, c => _target.color = c, _endValue, _duration, Color.Lerp));
 
 		public static Tweener DOScale(this Transform _target, Vector3 _endValue, float _duration) =>
-			DOTween.To(() => _target.localScale, v => _target.localScale = v, _endValue, _duration);
+			On(_target, DOTween.To(() => _target.localScale, v => _target.localScale = v, _endValue, _duration));
 
 		public static Tweener DOMoveY(this Transform _target, float _endValue, float _duration) =>
-			DOTween.To(() => _target.position.y, y => _target.position = new Vector3(_target.position.x, y, _target.position.z), _endValue, _duration);
+			On(_target, DOTween.To(() => _target.position.y, y => _target.position = new Vector3(_target.position.x, y, _target.position.z), _endValue, _duration));
+
+		static Tweener On(Component _target, Tweener _tween)
+		{
+			_tween.target = _target;
+			return _tween;
+		}
 	}
 }

@@ -400,17 +400,20 @@ namespace UnityEngine
 			return (_c.transform.position, new Vector3(Math.Abs(_c.size.x * scale.x) / 2, Math.Abs(_c.size.y * scale.y) / 2));
 		}
 
-		// The main camera sends OnRenderImage to its enabled behaviours, each passing its image on.
+		// The main camera draws into a fresh image and sends OnRenderImage to its enabled behaviours
+		// that have it, each passing its image on; the last one writes to the camera's target texture
+		// (null: the screen).
 		static void Render()
 		{
 			Graphics.blits.Clear();
 			Camera camera = Camera.main;
 			if (camera == null) return;
-			List<MonoBehaviour> effects = camera.gameObject.components.OfType<MonoBehaviour>().Where(b => b.isOn && b.started).ToList();
-			var source = camera.targetTexture ?? new RenderTexture(Screen.width, Screen.height, 0, RenderTextureFormat.ARGB32);
+			List<MonoBehaviour> effects = camera.gameObject.components.OfType<MonoBehaviour>()
+				.Where(b => b.isOn && b.started && b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null).ToList();
+			var source = new RenderTexture(Screen.width, Screen.height, 0, RenderTextureFormat.ARGB32);
 			for (int i = 0; i < effects.Count; i++)
 			{
-				RenderTexture destination = i == effects.Count - 1 ? null : new RenderTexture(Screen.width, Screen.height, 0, RenderTextureFormat.ARGB32);
+				RenderTexture destination = i == effects.Count - 1 ? camera.targetTexture : new RenderTexture(Screen.width, Screen.height, 0, RenderTextureFormat.ARGB32);
 				Call(effects[i], "OnRenderImage", source, destination);
 				source = destination;
 			}
