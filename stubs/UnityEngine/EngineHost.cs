@@ -197,12 +197,19 @@ namespace UnityEngine
 
 		internal static void Call(object _target, string _method, params object[] _args)
 		{
-			Type type = _target.GetType();
-			if (!methods.TryGetValue((type, _method), out MethodInfo m))
-				methods[(type, _method)] = m = type.GetMethod(_method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			MethodInfo m = Method(_target, _method);
 			if (m == null) return;
 			try { m.Invoke(_target, _args.Length == 0 ? null : _args); }
 			catch (TargetInvocationException e) { Report(e.InnerException); }
+		}
+
+		// The callback of that name on the target's type, looked up once per type.
+		static MethodInfo Method(object _target, string _method)
+		{
+			Type type = _target.GetType();
+			if (!methods.TryGetValue((type, _method), out MethodInfo m))
+				methods[(type, _method)] = m = type.GetMethod(_method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			return m;
 		}
 
 		// A throw inside a callback is printed and the frame goes on, as in the engine.
@@ -409,7 +416,7 @@ namespace UnityEngine
 			Camera camera = Camera.main;
 			if (camera == null) return;
 			List<MonoBehaviour> effects = camera.gameObject.components.OfType<MonoBehaviour>()
-				.Where(b => b.isOn && b.started && b.GetType().GetMethod("OnRenderImage", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null).ToList();
+				.Where(b => b.isOn && b.started && Method(b, "OnRenderImage") != null).ToList();
 			var source = new RenderTexture(Screen.width, Screen.height, 0, RenderTextureFormat.ARGB32);
 			for (int i = 0; i < effects.Count; i++)
 			{
