@@ -305,7 +305,7 @@ public class GameMode : MonoBehaviour {
         currentFloor++;
 
         //Spawn the new floor, positing it in the upper y axis so we dont look lick it spaws directly in the fron of the player
-        GameObject floor = Instantiate(floorChunkToSpawn.gameObject, firstFloorAnchor.position + Vector3.up * DISTANCE_BETWEEN_FLOORS * (float)currentFloor, floorChunkToSpawn.transform.rotation) as GameObject;
+        GameObject floor = Instantiate(floorChunkToSpawn.gameObject, firstFloorAnchor.position + Vector3.up * DISTANCE_BETWEEN_FLOORS * currentFloor, floorChunkToSpawn.transform.rotation);
 
         //Refresh the palette sesing the difficulty of the game
         palette.offset.baseColor = tileColorsDifficulty.Evaluate(diff);
@@ -430,7 +430,7 @@ public class GameMode : MonoBehaviour {
     public float GetCurrentDifficulty() {
         // Floor count is normalised to 0 to 1; with 100 floors for maximum, floor 50 evaluates the
         // curve at 0.5 and later floors stay at 1.
-        return difficultyCurve.Evaluate(Mathf.Clamp01((float)currentFloor / (float)floorsForMaxDifficulty));
+        return difficultyCurve.Evaluate(Mathf.Clamp01((float)currentFloor / floorsForMaxDifficulty));
     }
 
     //When the floor logic calls it, we spawn a new floor

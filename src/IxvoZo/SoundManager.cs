@@ -29,7 +29,7 @@ namespace IxvoZo
 				if (instance == null) {
 					instance = FindObjectOfType<SoundManager>();
 					if (instance == null) {
-						GameObject SoundsManagerObject = Instantiate(Resources.Load<GameObject>("SoundManager")) as GameObject;
+						GameObject SoundsManagerObject = Instantiate(Resources.Load<GameObject>("SoundManager"));
 						instance = SoundsManagerObject.GetComponent<SoundManager>();
 					}
 
