@@ -41,15 +41,13 @@ public class AnalyticsManager : MonoBehaviour
 	/// </summary>
 	public void RegisterEventGameOver(int _currentScore, int _fartPowerUpsNumber, int _o2PowerUpNumber, string _chunk, GameMode.DEATH_CAUSES _deathCause, bool _isRetrty)
 	{
-		string _deathReason = _deathCause.ToString();
-
 		Dictionary<string, object> _parameters = new Dictionary<string, object>()
 		{
 			{ "Score", _currentScore },
 			{ "FartPowerUpsPicked", _fartPowerUpsNumber },
 			{ "O2PowerUpsPicked", _o2PowerUpNumber },
 			{ "Chunk", _chunk},
-			{ "Death Cause", _deathReason},
+			{ "Death Cause", _deathCause.ToString()},
 			{ "Is retry", _isRetrty}
 		};
 

@@ -63,8 +63,7 @@ public class CameraController : MonoBehaviour {
 		}
 
 		// The dot of the two directions, from -1 to 1, feeds the curve that scales drift speed.
-		float temp = Vector3.Dot(targetNoise.normalized, currentPositionNoise.normalized);
-		noisePostionSpeedModifier = noisePositionCurve.Evaluate (temp);
+		noisePostionSpeedModifier = noisePositionCurve.Evaluate (Vector3.Dot(targetNoise.normalized, currentPositionNoise.normalized));
 
 		currentPositionNoise = Vector3.MoveTowards (currentPositionNoise, targetNoise, Time.deltaTime * (noisePositionSpeed * noisePostionSpeedModifier + shakeSpeed));
 	}

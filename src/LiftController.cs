@@ -77,8 +77,7 @@ public class LiftController : MonoBehaviour
 	private void Awake()
 	{
 		inputController = FindObjectOfType<InputController>();
-		GameObject playerGo = GameObject.FindGameObjectWithTag("Player");
-		player = playerGo.transform;
+		player = GameObject.FindGameObjectWithTag("Player").transform;
 		playerAnimator = player.GetComponent<Animator>();
 		// Life runs from 1 to 0, so with timeToDeath 2 a curve value of 1 empties it in 2 seconds;
 		// timeToDeath must not be zero.

@@ -9,8 +9,7 @@ public class NPCOptions : MonoBehaviour
 	/// </summary>
 	public bool CanUse()
 	{
-		bool _amazon = GameMode.Instance.amazonBuild;
-		if (_amazon)
+		if (GameMode.Instance.amazonBuild)
 		{
 			return unlocked; //return true if unlocked
 		}
