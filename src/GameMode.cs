@@ -249,9 +249,9 @@ public class GameMode : MonoBehaviour {
         // Picks random entries until one reports CanUse, so at least one entry must be usable or
         // this loop never ends.
         while (npcToInstantiate == null) {
-            NPCOptions tmp = npc[Random.Range(0, npc.Length)];
-            if (tmp.CanUse()) {
-               npcToInstantiate = tmp.gameObject;
+            NPCOptions npcOption = npc[Random.Range(0, npc.Length)];
+            if (npcOption.CanUse()) {
+               npcToInstantiate = npcOption.gameObject;
             }
         }
         
